@@ -6,7 +6,6 @@ using OxyCalcLibrary;
 using System.Linq;
 using static RoadPlus.SuppFuncs;
 using System.Threading;
-using RoadPlus.Reports;
 using static RoadPlus.RP_Parser;
 
 namespace RoadPlus
@@ -189,14 +188,14 @@ namespace RoadPlus
                     // below 14, numRows is zero or negative and the loop body never runs.
                     double pbValue = i *(100.0 / numRows);
                     mainWin.Dispatcher.BeginInvoke((Action)(() => mainWin.SetProgress(pbValue)));
-                    roadDataInput dataRiga = getDataInput_rowExcel(rownum: i, columnCount: rangeDaLeggere.Columns.Count, dataRow: ref rangeDaLeggere);
+                    roadDataInput dataRiga = getDataInput_rowExcel(i, rangeDaLeggere.Columns.Count, ref rangeDaLeggere);
                     // The sheet paths are joined by plain concatenation, so Q3 and Q4 must end
                     // with a directory separator for the file names to resolve.
                     dataRiga.lts4DprojectName = PathProjectFile + dataRiga.lts4DprojectName;
                     dataRiga.appaPhotometricFileName = PathPhotometricFile + dataRiga.appaPhotometricFileName;
 
                     // Se il calcolo è selezionato lo faccio
-                    string cSelRow = getCellString(worksheet: mySheet, cellName: string.Format("{0}{1}", "EE", i + 14 - 1)).ToUpper();
+                    string cSelRow = getCellString(mySheet, string.Format("{0}{1}", "EE", i + 14 - 1)).ToUpper();
                     dataRiga.selezioneStampa = (cSelRow == "X");
                         dataRiga.outputWorkbook = (getCellString(mySheet, "E2").ToUpper() == "OUTPUT");
                     // In output mode only rows marked with X in column EE are calculated; other
@@ -229,7 +228,7 @@ namespace RoadPlus
                         OxyCalcLibrary.roadDataOutput outputCalcolo = OxyCalcLibrary.cRoad.runCalc(dataRiga);
                         mySheet.Cells[rowRis, "AK"].Value = "...";
                             // Scrive il risultato in uscita su Excel
-                        setDataOutput_rowExcel(outputCalcolo, rownum: i, columnCount: rangeDaScrivere.Columns.Count, outcell: ref rangeDaScrivere);
+                        setDataOutput_rowExcel(outputCalcolo, i, rangeDaScrivere.Columns.Count, ref rangeDaScrivere);
                         // When energiaCalcType is 0, column DI takes the value of input column AG
                         // instead of a calculated one.
                         if (outputCalcolo.energiaCalcType == 0)
@@ -256,7 +255,7 @@ namespace RoadPlus
             finally
             {
                 // Rilascio delle risorse
-                SuppFuncs.releaseObject(o: mySheet);
+                SuppFuncs.releaseObject(mySheet);
                 // Excel is made interactive again whatever happened, and the window is told the
                 // calculation ended even after an exception.
                 m_myExcelApp.Interactive = true;

@@ -421,7 +421,7 @@ namespace RoadPlus
                     int hlapp = 0;
                     if (string.IsNullOrEmpty(numRowsToAdd) && !int.TryParse(numRowsToAdd, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture.NumberFormat, out hlapp))
                     {
-                        break;
+                        continue;
                     }
 
                     int iterate = int.Parse(numRowsToAdd);

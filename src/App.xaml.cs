@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace RoadPlus
+{
+    /// <summary>
+    /// The start: opens MainWindow.xaml.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
