@@ -153,8 +153,9 @@ namespace RoadPlus
                 return null;
             }
             // For an empty or root path the folder name is null or empty, and Directory.Exists
-            // then returns false, so the input is rejected.
-            var folderName = System.IO.Path.GetDirectoryName(myFileOut);
+            // then returns false, so the input is rejected; empty text is not passed to
+            // GetDirectoryName, which throws on it.
+            var folderName = myFileOut == "" ? "" : System.IO.Path.GetDirectoryName(myFileOut);
 
             if (!System.IO.Directory.Exists(folderName))
             {
@@ -264,6 +265,12 @@ namespace RoadPlus
         private void button_Open_Click(object sender, RoutedEventArgs e)
         {
             
+            // The job thread uses the shared parser until it ends, so nothing else may use it.
+            if (myCalcThread != null && myCalcThread.IsAlive)
+            {
+                return;
+            }
+
             RP_Parser myRoadPlus = getRP_ParserInstance();
             if (myRoadPlus == null)
             {
@@ -285,6 +292,12 @@ namespace RoadPlus
 
         private void button_ExpandMacro_Click(object sender, RoutedEventArgs e)
         {
+            // The job thread uses the shared parser until it ends, so nothing else may use it.
+            if (myCalcThread != null && myCalcThread.IsAlive)
+            {
+                return;
+            }
+
             RP_Parser myRoadPlus = getRP_ParserInstance();
             if (myRoadPlus == null)
             {
@@ -301,6 +314,12 @@ namespace RoadPlus
         private void button_DoCalcJob_Click(object sender, RoutedEventArgs e)
         {
             
+            // The job thread uses the shared parser until it ends, so nothing else may use it.
+            if (myCalcThread != null && myCalcThread.IsAlive)
+            {
+                return;
+            }
+
             RP_Parser myRoadPlus = getRP_ParserInstance();
             if (myRoadPlus == null)
             {
@@ -343,6 +362,8 @@ namespace RoadPlus
             button_Open_Click(sender, e);
             button_ExpandMacro_Click(sender, e);
             button_DoCalcJob_Click(sender, e);
+            // With no job started the button is given back here; otherwise OnCalcEnd does it.
+            button_Start.IsEnabled = myCalcThread == null;
         }
 
         /// <summary>
@@ -363,6 +384,7 @@ namespace RoadPlus
             myCalcThread = null;
 
             button_Stop.IsEnabled = false;
+            button_Start.IsEnabled = true;
             
             ProgressBar_Calcolo.Value = ProgressBar_Calcolo.Maximum;
 

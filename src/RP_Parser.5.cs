@@ -248,9 +248,13 @@ namespace RoadPlus
             {
                 Console.WriteLine("Thread '{0}' aborted.", Thread.CurrentThread.Name);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 Console.WriteLine("Thread '{0}' generic exception.", Thread.CurrentThread.Name);
+                // The remaining rows are not calculated, so the window is told that the run failed.
+                mainWin.Dispatcher.BeginInvoke((Action)(() => System.Windows.MessageBox.Show(mainWin,
+                    "Calculation stopped by an error:\n" + ex.Message, "Warning",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning)));
             }
             finally
             {

@@ -245,13 +245,14 @@ namespace RoadPlus
             photmFolder = photmFolder.Trim();
 
             // A trailing backslash is required because later code builds paths by plain
-            // concatenation, for example photmFolder + "sub\\" + file name.
-            if (!projFolder.EndsWith("\\"))
+            // concatenation, for example photmFolder + "sub\\" + file name. A blank cell stays
+            // blank, so the folder check below rejects it.
+            if (projFolder != "" && !projFolder.EndsWith("\\"))
             {
                 projFolder += "\\";
             }
 
-            if (!photmFolder.EndsWith("\\"))
+            if (photmFolder != "" && !photmFolder.EndsWith("\\"))
             {
                 photmFolder += "\\";
             }
@@ -484,6 +485,12 @@ namespace RoadPlus
                         searchFor = "*.*";
                     }
 
+                    // A row with neither X nor AE has nothing to expand.
+                    if (string.IsNullOrWhiteSpace(searchFor))
+                    {
+                        continue;
+                    }
+
                     // This splits the value into a subfolder and a pattern. For example,
                     // "sub\\*.ldt" gives "sub\\" and "*.ldt". A bare folder gives "*.*".
                     string curPosition = Path.GetDirectoryName(searchFor);
@@ -624,7 +631,7 @@ namespace RoadPlus
             else
             {
                 macroStat = macroStr.Substring(0, p);
-                macroDinamic = macroStr.Substring(p + 1);
+                macroDinamic = macroStr.Substring(p + m_Macro_FldSep.Length);
             }
 
             int ptrToMacroFor_from = -1;

@@ -7,10 +7,13 @@ namespace RoadPlus
     {
         /// <summary>
         /// Splits and recombines the path; when the input ends in a separator the file part is
-        /// empty, so the separator is appended again to keep it marked as a directory.
+        /// empty, so the separator is appended again to keep it marked as a directory. A blank
+        /// path or a drive root has no folder part to split, so it is returned as it is.
         /// </summary>
         public static string GetValidPathName(string rawPathName)
         {
+            if (String.IsNullOrWhiteSpace(rawPathName) || System.IO.Path.GetDirectoryName(rawPathName) == null)
+                return rawPathName;
             // this is needed to avoid paths with ".." which cannot be
             // browsed by openFileDialog or folderBrowserDialog
             // (and it is even impossible to delete)
