@@ -12,12 +12,14 @@ namespace RoadPlus
         /// </summary>
         public static string GetValidPathName(string rawPathName)
         {
-            if (String.IsNullOrWhiteSpace(rawPathName) || System.IO.Path.GetDirectoryName(rawPathName) == null)
+            if (String.IsNullOrWhiteSpace(rawPathName))
                 return rawPathName;
             // this is needed to avoid paths with ".." which cannot be
             // browsed by openFileDialog or folderBrowserDialog
             // (and it is even impossible to delete)
             string sPath = System.IO.Path.GetDirectoryName(rawPathName);
+            if (sPath == null)
+                return rawPathName;
             string sFile = System.IO.Path.GetFileName(rawPathName);
             string sFullPath = System.IO.Path.Combine(sPath, sFile);
             if (!String.IsNullOrEmpty(sPath) && String.IsNullOrEmpty(sFile))
