@@ -58,7 +58,7 @@ namespace RoadPlus
         }
         #endregion ENUMS
 
-        #region Singleton Class
+        #region Construction and Cleanup
 
         /// <summary>
         /// Excel starts hidden. RP_Parser_CleanUp uses that hidden state to decide whether it
@@ -113,7 +113,7 @@ namespace RoadPlus
             }
         }
 
-        #endregion Singleton Class
+        #endregion Construction and Cleanup
 
         #region Attori
 
@@ -180,7 +180,7 @@ namespace RoadPlus
         public RoadPlus.Models.OpenFileResult RP_openFile(string excelFileToOpen)
         {
             // Passed where Interop expects an omitted optional argument.
-            object Nothing = System.Reflection.Missing.Value;
+            object missing = System.Reflection.Missing.Value;
 
             if (m_myWorkbook != null)
             {
@@ -196,14 +196,14 @@ namespace RoadPlus
                 0,
                 false,
                 5,
-                Nothing,
-                Nothing,
+                missing,
+                missing,
                 false,
                 XlPlatform.xlWindows,
-                Nothing,
+                missing,
                 true,
                 false,
-                Nothing,
+                missing,
                 false,
                 false,
                 false);
@@ -227,7 +227,7 @@ namespace RoadPlus
 
             // The Interactive state is stored here and restored before the message boxes below, so
             // the warnings can be seen and dismissed.
-            bool iteration = m_myExcelApp.Interactive;
+            bool wasInteractive = m_myExcelApp.Interactive;
             if (!SuppFuncs.tryDisableExcel(m_myExcelApp))
             {
                 return res;
@@ -239,7 +239,7 @@ namespace RoadPlus
             Worksheet ws = (Worksheet)m_myWorkbook.Sheets[1];
             string projFolder = SuppFuncs.getCellString(ws, "Q3");
             string photmFolder = SuppFuncs.getCellString(ws, "Q4");
-            string topMacroDefine = SuppFuncs.getCellString(ws, "E2");
+            string inOutText = SuppFuncs.getCellString(ws, "E2");
 
             projFolder = projFolder.Trim();
             photmFolder = photmFolder.Trim();
@@ -294,7 +294,7 @@ namespace RoadPlus
             /**********************************************************/
             // Check every Project Drawing Line
 
-            m_myExcelApp.Interactive = iteration;
+            m_myExcelApp.Interactive = wasInteractive;
 
             if (!Directory.Exists(projFolder))
             {
@@ -319,7 +319,7 @@ namespace RoadPlus
             }
 
             // Save results
-            res.IsAnInputFile = topMacroDefine.ToUpper() == "INPUT";
+            res.IsAnInputFile = inOutText.ToUpper() == "INPUT";
             res.Succeeded = true;
 
             return res;
@@ -419,8 +419,8 @@ namespace RoadPlus
                     bool pp = string.IsNullOrWhiteSpace(SuppFuncs.getCellString(ws, currentLine, "X"));
                     string numRowsToAdd = SuppFuncs.getCellString(ws, currentLine, "F");
 
-                    int hlapp = 0;
-                    if (string.IsNullOrEmpty(numRowsToAdd) && !int.TryParse(numRowsToAdd, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture.NumberFormat, out hlapp))
+                    int rowsToAdd = 0;
+                    if (string.IsNullOrEmpty(numRowsToAdd) && !int.TryParse(numRowsToAdd, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture.NumberFormat, out rowsToAdd))
                     {
                         continue;
                     }
@@ -558,31 +558,29 @@ namespace RoadPlus
 
             List<RoadClass> out_ClassList = new List<RoadClass>();
 
-            string classList = string.Empty;
+            string className = string.Empty;
             int lastClassIndex = 0;
             const string cfgDecalCol = "I";
             const int cfgDecalStart = 2;
-            for (int row = cfgDecalStart; SuppFuncs.tryGetCellString(cfgWs, $"{cfgDecalCol}{row}", out classList); row++)
+            for (int row = cfgDecalStart; SuppFuncs.tryGetCellString(cfgWs, $"{cfgDecalCol}{row}", out className); row++)
             {
-                var tit = classList.ToArray();
-
                 RoadClass newRoadClass = new RoadClass();
-                var isIpeaArea = false;
-                foreach (var j in tit)
+                var mainAreaFound = false;
+                foreach (var c in className)
                 {
                     // MainArea is the text before the first digit. For example, "ME3a" gives
                     // MainArea "ME" and Description "ME3a". Names with no digit keep an empty
                     // MainArea.
-                    if (Char.IsNumber(j))
+                    if (Char.IsNumber(c))
                     {
-                        if (!isIpeaArea && String.IsNullOrEmpty(newRoadClass.MainArea))
+                        if (!mainAreaFound && String.IsNullOrEmpty(newRoadClass.MainArea))
                         {
                             newRoadClass.MainArea = newRoadClass.Description;
-                            isIpeaArea = true;
+                            mainAreaFound = true;
                         }
                     }
 
-                    newRoadClass.Description += j;
+                    newRoadClass.Description += c;
                 }
 
                 // Index counts position inside a MainArea group and resets to 0 when the area
@@ -738,7 +736,7 @@ namespace RoadPlus
 
         #endregion Attori
 
-        #region Private Folder Helpers
+        #region Cell Value Helpers
 
         private static string myGetVal_string(dynamic value, string defValue)
         {
@@ -772,7 +770,7 @@ namespace RoadPlus
             return defValue;
         }
 
-        #endregion Private Folder Helpers
+        #endregion Cell Value Helpers
 
         #region  Parameter Definition
 
