@@ -82,11 +82,6 @@ namespace RoadPlus
 
             button_Stop.IsEnabled = false;
             
-            Process[] excels = Process.GetProcessesByName("EXCEL");
-            foreach (Process p in excels)
-            {
-            }
-
             SetButtons();
         }
 

@@ -164,9 +164,6 @@ namespace RoadPlus
                 Range rangeDaLeggere = mySheet.Range["A" + (14).ToString(), "AI" + (lastRow).ToString()];
                 Range rangeDaScrivere = mySheet.Range["AL" + (14).ToString(), "ED" + (lastRow).ToString()];
 
-                // Crea un array da inserire nell'oggetto excel da range
-                System.Array myvalues = (System.Array)rangeDaLeggere.Cells.Value;
-
                 // Lettura del path del progetto da aprire
                 string PathProjectFile = getCellString(mySheet, "Q3");
                 string PathPhotometricFile = getCellString(mySheet, "Q4");

@@ -132,8 +132,7 @@ namespace RoadPlus
                 myOutRange.Cells[row, ++i] = positiveValToCell(myResults.rd18_EMed);
                 myOutRange.Cells[row, ++i] = positiveValToCell(myResults.rd18_EUo);
                 // E
-                double itemVal = myResults.rd18_EE;
-                myOutRange.Cells[row, ++i] = positiveValToCell(itemVal);
+                myOutRange.Cells[row, ++i] = positiveValToCell(myResults.rd18_EE);
                 // Indexes with i rather than ++i so the colour goes on the cell just written, not
                 // the next one.
                 myOutRange.Cells[row, i].Interior.Color = myResults.rd18_EE_Check ? Excel.XlRgbColor.rgbLightGreen : Excel.XlRgbColor.rgbRed;

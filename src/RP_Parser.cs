@@ -9,7 +9,6 @@ using RoadPlus.Models;
 
 using app = System.Windows.Application;
 using excelApp = Microsoft.Office.Interop.Excel.Application;
-using excelX = Microsoft.Office.Interop.Excel;
 
 namespace RoadPlus
 {
@@ -416,7 +415,6 @@ namespace RoadPlus
             {
                 try
                 {
-                    bool pp = string.IsNullOrWhiteSpace(SuppFuncs.getCellString(ws, currentLine, "X"));
                     string numRowsToAdd = SuppFuncs.getCellString(ws, currentLine, "F");
 
                     int rowsToAdd = 0;
@@ -536,9 +534,6 @@ namespace RoadPlus
                     ws.Cells[currentLine, "AK"] = "Check the Photometric Folder or Files";
                 }
             }
-
-            lastLine = SuppFuncs.GetLastRow(ws, "X");
-            Array inValue = (Array)ws.Range["A" + firstLine.ToString(), "AI" + lastLine.ToString()].Cells.Value;
 
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
             SuppFuncs.releaseObject(ws);

@@ -37,16 +37,14 @@ namespace RoadPlus
             if (sLetters.Length == 1)
             {
                 int iCAtoZ = 'A';
-                int iResult = (int)sLetters[0] - iCAtoZ + 1;
-                return iResult;
+                return sLetters[0] - iCAtoZ + 1;
             }
             else
             {
                 // The first letter counts whole blocks of 26 and the second letter the offset
                 // within the block.
-                int col = GetColFromLetters(new string(sLetters[0], 1)) * 26 +
-                          GetColFromLetters(new string(sLetters[1], 1));
-                return col;
+                return GetColFromLetters(new string(sLetters[0], 1)) * 26 +
+                       GetColFromLetters(new string(sLetters[1], 1));
             }
         }
 
@@ -85,17 +83,16 @@ namespace RoadPlus
         public static bool WorksheetDupLine(int row, Microsoft.Office.Interop.Excel.Worksheet mySheet)
         {
             Object missing = System.Reflection.Missing.Value;
-            int irow = (int)row;
             try
             {
-                Microsoft.Office.Interop.Excel.Range vRangeOrig = mySheet.Rows[irow, missing];
-                Microsoft.Office.Interop.Excel.Range vRangeNew = mySheet.Rows[irow + 1, missing];
+                Microsoft.Office.Interop.Excel.Range vRangeOrig = mySheet.Rows[row, missing];
+                Microsoft.Office.Interop.Excel.Range vRangeNew = mySheet.Rows[row + 1, missing];
                 // The inserted empty row is shifted in under the original, so the rows below move
                 // down by one.
                 vRangeNew.Insert(Microsoft.Office.Interop.Excel.XlInsertShiftDirection.xlShiftDown, missing);
-                // After the insert, the old reference points one row lower, so row irow + 1 is
+                // After the insert, the old reference points one row lower, so row + 1 is
                 // fetched again to target the new empty row.
-                vRangeNew = mySheet.Rows[irow + 1, missing];
+                vRangeNew = mySheet.Rows[row + 1, missing];
                 vRangeOrig.Copy(vRangeNew);
             } catch (Exception ex)
             {
