@@ -150,10 +150,10 @@ namespace RoadPlus
             // Data rows start at sheet row 14; column X decides where the last row is, so rows
             // after the last filled X cell are never read.
             Microsoft.Office.Interop.Excel.Worksheet mySheet = (Microsoft.Office.Interop.Excel.Worksheet)m_myWorkbook.Sheets[1];
-                int lastRow = SuppFuncs.GetLastRow(mySheet, "X");
+                int lastRow = SuppFuncs.GetLastRow(mySheet, Globals.k_xls_Col_for_GetLastRow);
 
             // Numero di righe massimo per Prova
-            int numRows = lastRow - 14 + 1;
+            int numRows = lastRow - Globals.k_xls_firstRow + 1;
             // Without the RoadPlus licence module only the first three data rows are processed,
             // whatever the sheet holds.
             if (!cRegistrazione.getModulo_RoadPlus() && numRows > 3) numRows = 3;
@@ -161,17 +161,17 @@ namespace RoadPlus
             try
             {
                 // Lettura del range e X =='#;
-                Range rangeDaLeggere = mySheet.Range["A" + (14).ToString(), "AI" + (lastRow).ToString()];
-                Range rangeDaScrivere = mySheet.Range["AL" + (14).ToString(), "ED" + (lastRow).ToString()];
+                Range rangeDaLeggere = mySheet.Range[Globals.k_xls_IN_firstCol + Globals.k_xls_firstRow, Globals.k_xls_IN_lastCol + lastRow];
+                Range rangeDaScrivere = mySheet.Range[Globals.k_xls_OUT_firstCol + Globals.k_xls_firstRow, Globals.k_xls_OUT_lastCol + lastRow];
 
                 // Lettura del path del progetto da aprire
-                string PathProjectFile = getCellString(mySheet, "Q3");
-                string PathPhotometricFile = getCellString(mySheet, "Q4");
-            string normaCalcolo = getCellString(m_myWorkbook.Sheets["Cfg"], "H2");
+                string PathProjectFile = getCellString(mySheet, Globals.k_xls_pathProjects);
+                string PathPhotometricFile = getCellString(mySheet, Globals.k_xls_pathPhotoms);
+            string normaCalcolo = getCellString(m_myWorkbook.Sheets[Globals.k_configSheet], Globals.k_config_normaCol);
                 // Any value other than the two accepted standards, including an empty cell, falls
                 // back to EN13201:2015.
                 if ((normaCalcolo != "EN13201:2003") && (normaCalcolo != "EN13201:2015")) normaCalcolo = "EN13201:2015";
-                string normaEC = getCellString(m_myWorkbook.Sheets["Cfg"], "H3");
+                string normaEC = getCellString(m_myWorkbook.Sheets[Globals.k_configSheet], Globals.k_config_normaECCol);
                 // Any value other than the two accepted schemes, including an empty cell, falls
                 // back to IPEI.
                 if ((normaEC != "RD18/2022") && (normaEC != "IPEI")) normaEC = "IPEI";
@@ -192,9 +192,9 @@ namespace RoadPlus
                     dataRiga.appaPhotometricFileName = PathPhotometricFile + dataRiga.appaPhotometricFileName;
 
                     // Se il calcolo è selezionato lo faccio
-                    string cSelRow = getCellString(mySheet, string.Format("{0}{1}", "EE", i + 14 - 1)).ToUpper();
+                    string cSelRow = getCellString(mySheet, string.Format("{0}{1}", Globals.k_xls_IN_SelezioneStampa, i + Globals.k_xls_firstRow - 1)).ToUpper();
                     dataRiga.selezioneStampa = (cSelRow == "X");
-                        dataRiga.outputWorkbook = (getCellString(mySheet, "E2").ToUpper() == "OUTPUT");
+                        dataRiga.outputWorkbook = (getCellString(mySheet, Globals.k_xls_InOutText).ToUpper() == "OUTPUT");
                     // In output mode only rows marked with X in column EE are calculated; other
                     // rows are skipped without writing any status.
                     if (dataRiga.outputWorkbook && !dataRiga.selezioneStampa) continue;
@@ -208,7 +208,7 @@ namespace RoadPlus
                     dataRiga.bSavePdf = m_savePdf || (dataRiga.selezioneStampa && dataRiga.outputWorkbook);
 
                     // row on Excel
-                    int rowRis = i + 14 - 1;
+                    int rowRis = i + Globals.k_xls_firstRow - 1;
 
                     // Check Openness
                     string cheErrore;
@@ -216,22 +216,22 @@ namespace RoadPlus
                     {
                         // The reason for rejection goes into column AK and the row is left
                         // uncalculated; remaining rows still run.
-                        mySheet.Cells[rowRis, "AK"].Value = cheErrore;
+                        mySheet.Cells[rowRis, Globals.k_xls_OUT_Log].Value = cheErrore;
                         continue;
                     }
                     else
                     {
                         // Esegue il calcolo
                         OxyCalcLibrary.roadDataOutput outputCalcolo = OxyCalcLibrary.cRoad.runCalc(dataRiga);
-                        mySheet.Cells[rowRis, "AK"].Value = "...";
+                        mySheet.Cells[rowRis, Globals.k_xls_OUT_Log].Value = "...";
                             // Scrive il risultato in uscita su Excel
                         setDataOutput_rowExcel(outputCalcolo, i, rangeDaScrivere.Columns.Count, ref rangeDaScrivere);
                         // When energiaCalcType is 0, column DI takes the value of input column AG
                         // instead of a calculated one.
                         if (outputCalcolo.energiaCalcType == 0)
-                            mySheet.Cells[rowRis, "DI"].Value = mySheet.Cells[rowRis, "AG"].Value;
+                            mySheet.Cells[rowRis, Globals.k_xls_OUT_AreaIPEA].Value = mySheet.Cells[rowRis, Globals.k_xls_IN_AreaIPEA].Value;
                         // Evidenzia visivamente la riga di scrittura
-                        mySheet.Range["BG" + (rowRis).ToString()].Show();
+                        mySheet.Range[Globals.k_xls_OUT_runTimeShowCol1 + rowRis].Show();
                     }
                 }
             }

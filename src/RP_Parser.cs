@@ -27,7 +27,7 @@ namespace RoadPlus
 
             if (MyEnumType == typeof(UserChoiceEnum.EArea_IPEA))
             {
-                int index = SuppFuncs.FindInRange(m_myWorkbook, "Cfg", "Area_IPEA", userString);
+                int index = SuppFuncs.FindInRange(m_myWorkbook, Globals.k_configSheet, "Area_IPEA", userString);
 
                 if (index > 0)
                 {
@@ -36,7 +36,7 @@ namespace RoadPlus
             }
             else if (MyEnumType == typeof(UserChoiceEnum.EDisposizione))
             {
-                int index = SuppFuncs.FindInRange(m_myWorkbook, "Cfg", "Disposizione", userString);
+                int index = SuppFuncs.FindInRange(m_myWorkbook, Globals.k_configSheet, "Disposizione", userString);
 
                 if (index > 0)
                 {
@@ -45,7 +45,7 @@ namespace RoadPlus
             }
             else if (MyEnumType == typeof(UserChoiceEnum.ESenso_Unico))
             {
-                int index = SuppFuncs.FindInRange(m_myWorkbook, "Cfg", "Senso_Unico", userString);
+                int index = SuppFuncs.FindInRange(m_myWorkbook, Globals.k_configSheet, "Senso_Unico", userString);
 
                 if (index > 0)
                 {
@@ -131,7 +131,7 @@ namespace RoadPlus
             // Writing "Output" to E2 makes RP_checkOpenedFile report IsAnInputFile as false when
             // this file is reopened below.
             Worksheet ws = (Worksheet)m_myWorkbook.Sheets[1];
-            ws.Range["E2"].Cells.Value = "Output";
+            ws.Range[Globals.k_xls_InOutText].Cells.Value = "Output";
             SuppFuncs.releaseObject(ws);
 
             // this operation erase the ws anchor, so can't work on the same file
@@ -236,9 +236,9 @@ namespace RoadPlus
             // Trim Folder Config
 
             Worksheet ws = (Worksheet)m_myWorkbook.Sheets[1];
-            string projFolder = SuppFuncs.getCellString(ws, "Q3");
-            string photmFolder = SuppFuncs.getCellString(ws, "Q4");
-            string inOutText = SuppFuncs.getCellString(ws, "E2");
+            string projFolder = SuppFuncs.getCellString(ws, Globals.k_xls_pathProjects);
+            string photmFolder = SuppFuncs.getCellString(ws, Globals.k_xls_pathPhotoms);
+            string inOutText = SuppFuncs.getCellString(ws, Globals.k_xls_InOutText);
 
             projFolder = projFolder.Trim();
             photmFolder = photmFolder.Trim();
@@ -257,19 +257,19 @@ namespace RoadPlus
             }
 
             // update anchors
-            ws.Range["Q3"].Value = projFolder;
-            ws.Range["Q4"].Value = photmFolder;
+            ws.Range[Globals.k_xls_pathProjects].Value = projFolder;
+            ws.Range[Globals.k_xls_pathPhotoms].Value = photmFolder;
 
             // Project rows start at row 14. The last row is found from column X, so rows without X
             // are not counted as data.
-            int firstLine = 14;
-            int lastLine = SuppFuncs.GetLastRow(ws, "X");
+            int firstLine = Globals.k_xls_firstRow;
+            int lastLine = SuppFuncs.GetLastRow(ws, Globals.k_xls_Col_for_GetLastRow);
 
             SuppFuncs.releaseObject(ws);
 
             /************************************************************/
             // Update Info About Macro
-            ws = m_myWorkbook.Worksheets["Cfg"];
+            ws = m_myWorkbook.Worksheets[Globals.k_configSheet];
             // Each macro keyword can be overridden from Cfg. A blank cell keeps the default.
             string newText = SuppFuncs.getCellString(ws, Globals.k_xls_Macro_FldSep);
             if (!string.IsNullOrWhiteSpace(newText))
@@ -318,7 +318,7 @@ namespace RoadPlus
             }
 
             // Save results
-            res.IsAnInputFile = inOutText.ToUpper() == "INPUT";
+            res.IsAnInputFile = inOutText.ToUpper() == Globals.INPUT_STRING;
             res.Succeeded = true;
 
             return res;
@@ -350,24 +350,24 @@ namespace RoadPlus
             // The last row is read again here because this method changes the row count while it
             // runs.
             Worksheet ws = (Worksheet)m_myWorkbook.Sheets[1];
-            int firstLine = 14;
-            int lastLine = SuppFuncs.GetLastRow(ws, "X");
+            int firstLine = Globals.k_xls_firstRow;
+            int lastLine = SuppFuncs.GetLastRow(ws, Globals.k_xls_Col_for_GetLastRow);
 
             // Expand Macro For
             for (int currentLine = firstLine; currentLine <= lastLine; currentLine++)
             {
                 // Column AK is the per-row message column. It is cleared so that only messages
                 // from this run remain.
-                ws.Cells[currentLine, "AK"] = "";
+                ws.Cells[currentLine, Globals.k_xls_OUT_Log] = "";
 
-                string position = SuppFuncs.getCellString(ws, currentLine, "AI");
+                string position = SuppFuncs.getCellString(ws, currentLine, Globals.k_xls_DesiredProjectName);
 
                 // generate a position based on other columns
                 if (position == "" || position.EndsWith("\\"))
                 {
-                    position += SuppFuncs.getCellString(ws, currentLine, "A") + "-" + SuppFuncs.getCellString(ws, currentLine, "C") + "-" + SuppFuncs.getCellString(ws, currentLine, "D");
+                    position += SuppFuncs.getCellString(ws, currentLine, Globals.k_xls_Sezione) + "-" + SuppFuncs.getCellString(ws, currentLine, Globals.k_xls_Via) + "-" + SuppFuncs.getCellString(ws, currentLine, Globals.k_xls_Tratto);
                     position = SuppFuncs.GetValidPathName(position);
-                    ws.Cells[currentLine, "AI"] = position;
+                    ws.Cells[currentLine, Globals.k_xls_DesiredProjectName] = position;
                 }
 
                 foreach (string colChar in Globals.k_macroCols)
@@ -402,7 +402,7 @@ namespace RoadPlus
                     {
                         // A failure marks only this column's problem in AK. The loop then goes on
                         // with the remaining columns.
-                        ws.Cells[currentLine, "AK"] = "Macro Problem in Column " + colChar;
+                        ws.Cells[currentLine, Globals.k_xls_OUT_Log] = "Macro Problem in Column " + colChar;
                     }
 
                     ws.Range[cellAdr].Show();
@@ -415,7 +415,7 @@ namespace RoadPlus
             {
                 try
                 {
-                    string numRowsToAdd = SuppFuncs.getCellString(ws, currentLine, "F");
+                    string numRowsToAdd = SuppFuncs.getCellString(ws, currentLine, Globals.k_macroDeclassamentoClasseCol);
 
                     int rowsToAdd = 0;
                     if (string.IsNullOrEmpty(numRowsToAdd) && !int.TryParse(numRowsToAdd, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture.NumberFormat, out rowsToAdd))
@@ -426,7 +426,7 @@ namespace RoadPlus
                     int iterate = int.Parse(numRowsToAdd);
                     for (int j = iterate; j > 0; j--)
                     {
-                        string currentClass = SuppFuncs.getCellString(ws, currentLine, "E");
+                        string currentClass = SuppFuncs.getCellString(ws, currentLine, Globals.k_macroClasseCol);
                         var actualClass = allClass.Where(u => u.Description == currentClass).FirstOrDefault();
                         var index = allClass.IndexOf(actualClass);
                         RoadClass nextClass = null;
@@ -444,7 +444,7 @@ namespace RoadPlus
 
                         if (nextClass != null)
                         {
-                            ws.Cells[currentLine, "F"] = "0";
+                            ws.Cells[currentLine, Globals.k_macroDeclassamentoClasseCol] = "0";
                             if (SuppFuncs.WorksheetDupLine(currentLine, ws))
                             {
                                 lastLine++;
@@ -453,18 +453,18 @@ namespace RoadPlus
                                 currentLine++;
                             }
 
-                            ws.Cells[currentLine, "F"] = $"{j - 1}";
-                            ws.Cells[currentLine, "E"] = nextClass.Description;
+                            ws.Cells[currentLine, Globals.k_macroDeclassamentoClasseCol] = $"{j - 1}";
+                            ws.Cells[currentLine, Globals.k_macroClasseCol] = nextClass.Description;
                         }
                     }
                 }
                 catch (Exception)
                 {
-                    ws.Cells[currentLine, "AK"] = "Check the class derating column";
+                    ws.Cells[currentLine, Globals.k_xls_OUT_Log] = "Check the class derating column";
                 }
             }
 
-            string photmFolder = SuppFuncs.getCellString(ws, "Q4");
+            string photmFolder = SuppFuncs.getCellString(ws, Globals.k_xls_pathPhotoms);
 
             // Insert lines of multiple photometric files if exists
             for (int currentLine = firstLine; currentLine <= lastLine; currentLine++)
@@ -476,7 +476,7 @@ namespace RoadPlus
 
                     // Column AE holds a path relative to the photometric folder, with a file
                     // pattern. A data row with an empty AE matches every file.
-                    string searchFor = SuppFuncs.getCellString(ws, currentLine, "AE");
+                    string searchFor = SuppFuncs.getCellString(ws, currentLine, Globals.k_macroFotCol);
 
                     if (string.IsNullOrWhiteSpace(searchFor) && !isNotAnUsefulLine)
                     {
@@ -524,14 +524,14 @@ namespace RoadPlus
                                 currentLine++;
                             }
                         }
-                        ws.Cells[currentLine, "AE"] = curPosition + file.Name;
+                        ws.Cells[currentLine, Globals.k_macroFotCol] = curPosition + file.Name;
                     }
                 }
                 catch (Exception)
                 {
                     // A missing folder or an invalid pattern throws here. The error is recorded in
                     // AK and only this row is skipped.
-                    ws.Cells[currentLine, "AK"] = "Check the Photometric Folder or Files";
+                    ws.Cells[currentLine, Globals.k_xls_OUT_Log] = "Check the Photometric Folder or Files";
                 }
             }
 
@@ -549,15 +549,14 @@ namespace RoadPlus
         /// </summary>
         private List<RoadClass> getClassList()
         {
-            Worksheet cfgWs = (Worksheet)m_myWorkbook.Sheets["Cfg"];
+            Worksheet cfgWs = (Worksheet)m_myWorkbook.Sheets[Globals.k_configSheet];
 
             List<RoadClass> out_ClassList = new List<RoadClass>();
 
             string className = string.Empty;
             int lastClassIndex = 0;
-            const string cfgDecalCol = "I";
             const int cfgDecalStart = 2;
-            for (int row = cfgDecalStart; SuppFuncs.tryGetCellString(cfgWs, $"{cfgDecalCol}{row}", out className); row++)
+            for (int row = cfgDecalStart; SuppFuncs.tryGetCellString(cfgWs, $"{Globals.k_config_classListCol}{row}", out className); row++)
             {
                 RoadClass newRoadClass = new RoadClass();
                 var mainAreaFound = false;
