@@ -42,10 +42,10 @@ namespace RoadPlus.Tests
                 book.SaveAs(path);
             }
 
-            object nothing = Missing.Value;
+            object missing = Missing.Value;
             var excel = (Microsoft.Office.Interop.Excel.Application)typeof(RP_Parser).GetField("m_myExcelApp", Private).GetValue(parser);
-            Workbook workbook = excel.Workbooks.Open(path, 0, false, 5, nothing, nothing, false, XlPlatform.xlWindows,
-                nothing, true, false, nothing, false, false, false);
+            Workbook workbook = excel.Workbooks.Open(path, 0, false, 5, missing, missing, false, XlPlatform.xlWindows,
+                missing, true, false, missing, false, false, false);
             typeof(RP_Parser).GetField("m_myWorkbook", Private).SetValue(parser, workbook);
             return workbook;
         }
